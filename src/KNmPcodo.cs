@@ -127,18 +127,18 @@ namespace KNmPcodoBD
         }
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] dataIN;
-            // Any non-DBNull value must already be an object array; a scalar fails the cast and is
-            // reported by the generic catch as an InvalidCastException message.
-            if (!(Data is DBNull))
-                dataIN = (object[])Data;
-            else
-            {
-                dataIN = new object[1];
-                dataIN[0] = "";
-            }
+            object[] dataIN = null;
             try
             {
+                // Any non-DBNull value must already be an object array; a scalar fails the cast and is
+                // reported by the generic catch as an InvalidCastException message.
+                if (!(Data is DBNull))
+                    dataIN = (object[])Data;
+                else
+                {
+                    dataIN = new object[1];
+                    dataIN[0] = "";
+                }
                 return com.AS_DataRequest(ProviderName, dataIN);
             }
             catch (System.ServiceModel.FaultException e1)
@@ -323,18 +323,18 @@ namespace KNmPcodoBD
         }
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] dataIN;
-            // DBNull becomes the one-element array { "" }; any other value must already be an
-            // object array.
-            if (pDataIN is DBNull)
-            {
-                dataIN = new object[1];
-                dataIN[0] = "";
-            }
-            else
-                dataIN = (object[])pDataIN;
             try
             {
+                object[] dataIN;
+                // DBNull becomes the one-element array { "" }; any other value must already be an
+                // object array.
+                if (pDataIN is DBNull)
+                {
+                    dataIN = new object[1];
+                    dataIN[0] = "";
+                }
+                else
+                    dataIN = (object[])pDataIN;
                 object[] dataOUT;
                 int myreturn = com.Generic(dataIN, out dataOUT);
                 pDataOUT = dataOUT;
