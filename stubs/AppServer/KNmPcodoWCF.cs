@@ -10,6 +10,8 @@ using KNmPcodoBD.ServiceReference;
 
 namespace AppServer
 {
+    // Mono's WCF hands a FaultException's message on only with the exception detail.
+    [ServiceBehavior(IncludeExceptionDetailInFaults = true)]
     public class KNmPcodoWCF : IKNmPcodoWCF
     {
         /// <summary>
