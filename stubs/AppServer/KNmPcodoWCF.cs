@@ -29,8 +29,7 @@ namespace AppServer
         {
             string host = args.Length > 0 ? args[0] : "localhost";
             int port = args.Length > 1 ? int.Parse(args[1]) : 8095;
-            Open(host, port);
-            Log.WriteLine("Listening on net.tcp://" + host + ":" + port + "/" + nameof(IKNmPcodoWCF));
+            Log.WriteLine("Listening on " + Open(host, port).Description.Endpoints[0].Address);
             Thread.Sleep(Timeout.Infinite);
         }
 
