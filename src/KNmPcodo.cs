@@ -300,13 +300,16 @@ namespace KNmPcodoBD
             }
         }
         /// <summary>
-        /// Opens a new channel each time and replaces com without closing the previous one.
+        /// Opens a new channel each time, replaces com with it and aborts the previous one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            IKNmPcodoWCF previous = com;
             com = new ServiceWrapper<IKNmPcodoWCF>(valueA, valueB).Channel;
+            if (previous != null)
+                (previous as System.ServiceModel.IClientChannel).Abort();
         }
         /// <summary>
         /// Rebuilds the channel and replays the stored login. A result of 1 is reported as a COM

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using AppServer;
@@ -69,6 +70,9 @@ namespace KNmPcodoBD.Tests
                 other.Set_Appserver("localhost", ServerFixture.Port.ToString());
                 Assert.Equal(1, other.GenerarRMT(new object[] { "R1" }));
             }
+            var previous = (ICommunicationObject)typeof(KNmPcodo).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            client.Set_Appserver("localhost", ServerFixture.Port.ToString());
+            Assert.Equal(CommunicationState.Closed, previous.State);
         }
 
         [Fact]
