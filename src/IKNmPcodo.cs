@@ -15,7 +15,7 @@ namespace KNmPcodoBD
         /// <summary>
         /// Must be called first; it creates the channel every other member uses.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         #region general
         /*...............................................................Metodos de Busqueda..........................*/
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

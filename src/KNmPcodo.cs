@@ -35,8 +35,8 @@ namespace KNmPcodoBD
         /// Endpoint arguments kept from Set_Appserver so InicializaServer can rebuild the channel
         /// without the caller.
         /// </summary>
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             try
@@ -302,12 +302,12 @@ namespace KNmPcodoBD
         /// <summary>
         /// Opens a new channel each time, replaces com with it and aborts the previous one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             IKNmPcodoWCF previous = com;
-            com = new ServiceWrapper<IKNmPcodoWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmPcodoWCF>(host, port).Channel;
             if (previous != null)
                 (previous as System.ServiceModel.IClientChannel).Abort();
         }
@@ -318,7 +318,7 @@ namespace KNmPcodoBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw (new COMException(g_Txterror));
