@@ -268,12 +268,10 @@ namespace KNmPcodoBD
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataIN;
+                int myreturn;
                 // The login data must be an object array; other values throw before the service is
                 // called.
-                pDataIN = (object[])p_data_in;
-                int myreturn;
-                myreturn = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                myreturn = com.ProgramLogin((object[])p_data_in, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return myreturn;
             }
@@ -421,9 +419,8 @@ namespace KNmPcodoBD
         {
             try
             {
-                object[] pArrProgramaV = (object[])pArrPrograma;
                 object[] pDataOUTV;
-                com.BuscarPathProgramaArreglo(pArrProgramaV, pStParams, pStTipUsua, pStCodUsua, out pDataOUTV);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUTV);
                 pDataOUT = pDataOUTV;
             }
             catch (System.ServiceModel.FaultException e1)
@@ -449,10 +446,7 @@ namespace KNmPcodoBD
         {
             try
             {
-                object[] pDATAINV = (object[])pDataIN;
-                int myreturn;
-                myreturn = com.GenerarRMT(pDATAINV);
-                return myreturn;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e1)
             {
@@ -476,8 +470,7 @@ namespace KNmPcodoBD
         {
             try
             {
-                object[] pDATAINV = (object[])pDataIN;
-                com.AsignaEmpresa(pDATAINV);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException e1)
             {
@@ -501,11 +494,9 @@ namespace KNmPcodoBD
         {
             try
             {
-                object[] pDATAINV;
-                pDATAINV = (object[])pDataIN;
                 object[] pDataOUTV;
                 int res;
-                res = com.EjecutarSQL(pDATAINV, out pDataOUTV, out pStError);
+                res = com.EjecutarSQL((object[])pDataIN, out pDataOUTV, out pStError);
                 pDataOUT = pDataOUTV;
                 return res;
             }
@@ -515,25 +506,20 @@ namespace KNmPcodoBD
             }
             catch (System.ServiceModel.CommunicationException)
             {
-                // The input is cast again because locals from the try block are out of scope in
-                // the catch. A second failure during the retry escapes unwrapped.
+                // A second failure during the retry escapes unwrapped.
                 InicializaServer();
-                object[] pDATAINV;
-                pDATAINV = (object[])pDataIN;
                 object[] pDataOUTV;
                 int res;
-                res = com.EjecutarSQL(pDATAINV, out pDataOUTV, out pStError);
+                res = com.EjecutarSQL((object[])pDataIN, out pDataOUTV, out pStError);
                 pDataOUT = pDataOUTV;
                 return res;
             }
             catch (System.TimeoutException)
             {   
                 InicializaServer();
-                object[] pDATAINV;
-                pDATAINV = (object[])pDataIN;
                 object[] pDataOUTV;
                 int res;
-                res = com.EjecutarSQL(pDATAINV, out pDataOUTV, out pStError);
+                res = com.EjecutarSQL((object[])pDataIN, out pDataOUTV, out pStError);
                 pDataOUT = pDataOUTV;
                 return res;
             }
