@@ -1,4 +1,4 @@
-// The desktop COM client's part: creates KNmPcodo, logs in, runs each job once and prints what came back.
+// The desktop COM client's part: creates KNmPcodo, logs in, calls each member once and prints what came back.
 // Arguments: host port user password.
 using System;
 using System.Linq;

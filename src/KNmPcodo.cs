@@ -529,7 +529,7 @@ namespace KNmPcodoBD
             }
         }
         /// <summary>
-        /// Handler with an empty body; no code shown here attaches it to the channel.
+        /// Handler with an empty body; nothing attaches it to the channel.
         /// </summary>
         void OnChannelFaulted(object sender, EventArgs e)
         {
